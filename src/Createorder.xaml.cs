@@ -63,6 +63,8 @@ namespace JSON.GTA.LogisticsUnit
 
         #endregion
         private readonly WedoViewModel _viewModel;
+        //WEDO渠道，映射渠道时使用
+        private IList<LogisticsChannelLDO> _channels = new List<LogisticsChannelLDO>();
         public CreateOrder()
         {
             InitializeComponent();
@@ -99,6 +101,7 @@ namespace JSON.GTA.LogisticsUnit
                 MessageBoxHelper.ShowDialogMessage(result.Error.Message, null);
                 return;
             }
+            _channels = (IList<LogisticsChannelLDO>)result.Result;
         }
 
         /// <summary>以模态方式显示窗体（同步）。</summary>
