@@ -10,7 +10,7 @@ namespace JSON.GTA.ControlLibrary
 
     public static class MessageBoxHelper
     {
-        //Confirms 各值的问题，顺序相同
+        //one question per value of Confirms, in its order
         private static readonly string[] Questions = { "确定提交全部订单吗？", "是否移除已提交的订单？", "确定退出吗？" };
 
         public static void ShowMessage(string message)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using JSON.GTA.API.Contract;
 using Newtonsoft.Json;
 
@@ -54,10 +53,10 @@ namespace JSON.GTA.Logistics
 
         public string CreateOrder(LogisticsAccountLDO account, LogisticsOrderLDO order)
         {
-            return Send("orders", account, new StringContent(JsonConvert.SerializeObject(order), Encoding.UTF8));
+            return Send("orders", account, new StringContent(JsonConvert.SerializeObject(order)));
         }
 
-        //没有 content 时 GET，否则 POST；WEDO 拒绝时以它的回答抛出
+        //GET without content, else POST; a refusal throws WEDO's answer
         private string Send(string path, LogisticsAccountLDO account, HttpContent content)
         {
             var uri = Url + path + "?name=" + Uri.EscapeDataString(account?.Name ?? "") + "&key=" + Uri.EscapeDataString(account?.SecretKey ?? "");
@@ -78,7 +77,7 @@ namespace JSON.GTA.Logistics
     {
         public static LogisticsAccountLDO Account { get; set; }
 
-        //程序目录下 <company>.account 的各行，没有时为 null
+        //the lines of <company>.account in the program's folder, or null
         public static string[] ReadAccountInfo(LogisticsCompany company)
         {
             var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, company + ".account");

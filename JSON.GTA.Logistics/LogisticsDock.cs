@@ -11,7 +11,6 @@ namespace JSON.LogisticsDock
         }
     }
 
-    //WEDO订单的一行
     public class WedoLogisticsOrderLDO
     {
         public WedoLogisticsOrderLDO(LogisticsOrderLDO order)
@@ -22,7 +21,7 @@ namespace JSON.LogisticsDock
         public LogisticsOrderLDO Order { get; private set; }
         public string TrackingNo { get; set; }
 
-        //第一个没填的字段，都填了时为空
+        //the first field left empty, else empty
         public string Error
         {
             get

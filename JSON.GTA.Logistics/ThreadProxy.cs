@@ -13,7 +13,7 @@ namespace JSON.GTA.Utilities
 
     public static class ThreadProxy
     {
-        //func 在线程池中执行，callback 回到调用方的同步上下文（WPF 线程）
+        //func runs on the thread pool, callback on the caller's context (the WPF thread)
         public static void Execute<T, TResult>(Func<T, TResult> func, T arg, Action<ThreadProxyCallbackResult> callback, object state)
         {
             var context = SynchronizationContext.Current;

@@ -9,7 +9,7 @@ namespace JSON.GTA.Tests;
 public class LogisticsTests
 {
     static readonly LogisticsAccountLDO Account = new() { Name = "shop", SecretKey = "key" };
-    static readonly ILogisticsService Service = StartWedo();
+    static readonly ILogisticsService Wedo = StartWedo();
 
     static ILogisticsService StartWedo()
     {
@@ -18,33 +18,28 @@ public class LogisticsTests
         return LogisticsApi.CreateLogisticsService(LogisticsCompanyLDO.WEDO, true);
     }
 
-    static LogisticsOrderLDO Order(string channelCode)
-    {
-        var order = Order2ToOrderLDO.OrderToOrderLDO(new LogisticsOrder2 { OrderNo = "A1", Receiver = "张三", Address = "北京", ShippingWay = "Express" });
-        order.ChannelCode = channelCode;
-        return order;
-    }
+    static LogisticsOrderLDO Order(string channelCode) => new() { OrderNo = "A1", Receiver = "张三", Address = "北京", ChannelCode = channelCode };
 
     [Fact]
     public void WedoAnswersChannelsButRefusesAWrongKey()
     {
-        var channel = Assert.Single(Service.GetChannels(Account));
+        var channel = Assert.Single(Wedo.GetChannels(Account));
         Assert.Equal(("W1", "Express"), (channel.Code, channel.Name));
-        Assert.Equal("账户或密钥错误", Assert.Throws<InvalidOperationException>(() => Service.GetChannels(new LogisticsAccountLDO { Name = "shop" })).Message);
+        Assert.Equal("账户或密钥错误", Assert.Throws<InvalidOperationException>(() => Wedo.GetChannels(new() { Name = "shop", SecretKey = "x" })).Message);
     }
 
     [Fact]
     public void WedoGivesEachOrderATrackingNoButRefusesAnUnknownChannel()
     {
-        Assert.NotEqual(Service.CreateOrder(Account, Order("W1")), Service.CreateOrder(Account, Order("W1")));
-        Assert.Equal("渠道不存在：W9", Assert.Throws<InvalidOperationException>(() => Service.CreateOrder(Account, Order("W9"))).Message);
+        Assert.NotEqual(Wedo.CreateOrder(Account, Order("W1")), Wedo.CreateOrder(Account, Order("W1")));
+        Assert.Equal("渠道不存在：W9", Assert.Throws<InvalidOperationException>(() => Wedo.CreateOrder(Account, Order("W9"))).Message);
     }
 
     [Fact]
     public void RowCopiesTheShopOrderAndNamesTheFirstEmptyField()
     {
-        var row = new WedoLogisticsOrderLDO(Order(null));
-        Assert.Equal(("A1", "Express"), (row.Order.OrderNo, row.Order.ShippingWay));
+        var row = new WedoLogisticsOrderLDO(Order2ToOrderLDO.OrderToOrderLDO(new LogisticsOrder2 { OrderNo = "A1", Receiver = "张三", Address = "北京", ShippingWay = "Express" }));
+        Assert.Equal("Express", row.Order.ShippingWay);
         Assert.Equal("A1：渠道不能为空", row.Error);
         row.Order.ChannelCode = "W1";
         Assert.Equal("", row.Error);

@@ -1,4 +1,4 @@
-// Stand-in for WEDO's web API on loopback: GET channels and POST orders, for the one account given at its start.
+// Stand-in for WEDO's web API: args are the address, the account's name and key, and CODE=Name channels.
 using System.Net;
 using System.Text;
 using System.Text.Json;
@@ -7,7 +7,6 @@ namespace WedoApi;
 
 public static class Program
 {
-    // dotnet run --project stubs/WedoApi -- http://127.0.0.1:5089/ NAME KEY CODE=Name ...
     public static void Main(string[] args)
     {
         Start(args);
