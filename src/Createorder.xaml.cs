@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -43,6 +44,11 @@ namespace JSON.GTA.LogisticsUnit
                 this._owner = owner;
                 Source = datas;
                 ShopType = type;
+                Load();
+            }
+
+            public void Load()
+            {
                 // Each shop order becomes one grid row, in source order.
                 var temp = new List<WedoLogisticsOrderLDO>();
                 foreach (var item in Source)
@@ -50,7 +56,13 @@ namespace JSON.GTA.LogisticsUnit
                     var ldo = new WedoLogisticsOrderLDO(Order2ToOrderLDO.OrderToOrderLDO(item));
                     temp.Add(ldo);
                 }
-                Datas = new ReadOnlyCollection<WedoLogisticsOrderLDO>(temp);
+                Publish(temp);
+            }
+
+            public void Publish(IEnumerable<WedoLogisticsOrderLDO> rows)
+            {
+                Datas = new ReadOnlyCollection<WedoLogisticsOrderLDO>(rows.ToList());
+                OnPropertyChanged("Datas");
             }
 
             public ReadOnlyCollection<WedoLogisticsOrderLDO> Datas { get; private set; }
@@ -63,7 +75,7 @@ namespace JSON.GTA.LogisticsUnit
 
         #endregion
         private readonly WedoViewModel _viewModel;
-        //WEDO渠道，映射渠道时使用
+        //for 映射渠道
         private IList<LogisticsChannelLDO> _channels = new List<LogisticsChannelLDO>();
         public CreateOrder()
         {
@@ -118,9 +130,9 @@ namespace JSON.GTA.LogisticsUnit
             return (bool)Application.Current.Dispatcher.Invoke(new Func<ReadOnlyCollection<LogisticsOrder2>, ShopType, bool>(ShowDialog), datas, type);
         }
 
-        bool Verify()
+        bool Verify(IEnumerable<WedoLogisticsOrderLDO> rows)
         {
-            var validationResult = _viewModel.Datas[0].Error;
+            var validationResult = rows.Select(d => d.Error).FirstOrDefault(error => error.Length > 0);
             if (string.IsNullOrEmpty(validationResult))
                 return true;
             MessageBoxHelper.ShowMessage(validationResult);
@@ -129,23 +141,48 @@ namespace JSON.GTA.LogisticsUnit
 
         
 
+        static WedoLogisticsOrderLDO RowOf(object sender)
+        {
+            return (WedoLogisticsOrderLDO)((FrameworkElement)sender).DataContext;
+        }
+
+        //runs on the thread pool: creates the rows without a tracking number at WEDO
+        static bool CreateOrders(IList<WedoLogisticsOrderLDO> rows)
+        {
+            var service = LogisticsApi.CreateLogisticsService(LogisticsCompanyLDO.WEDO, false);
+            foreach (var row in rows.Where(d => string.IsNullOrEmpty(d.TrackingNo)))
+            {
+                row.TrackingNo = service.CreateOrder(Helper.Account, row.Order);
+            }
+            return true;
+        }
+
         private void SubmitSingle_Click(object sender, RoutedEventArgs e)
         {
-
+            var rows = new[] { RowOf(sender) };
+            if (Verify(rows))
+            {
+                ThreadProxy.Execute(CreateOrders, rows, DefaultCallback, null);
+            }
         }
 
         private void SubmitAll_Click(object sender, RoutedEventArgs e)
         {
-            if (Verify())
+            if (Verify(_viewModel.Datas) && MessageBoxHelper.Confirm(Confirms.SubmitAllItems))
             {
-                MessageBoxHelper.Confirm(Confirms.SubmitAllItems);
+                ThreadProxy.Execute(CreateOrders, _viewModel.Datas, DefaultCallback, null);
             }
         }
 
         
         private void DefaultCallback(ThreadProxyCallbackResult obj)
         {
-            // Result must be a boxed bool. A null value makes this cast throw.
+            _viewModel.Publish(_viewModel.Datas);
+            if (obj.HasError)
+            {
+                MessageBoxHelper.ShowDialogMessage(obj.Error.Message, null);
+                return;
+            }
             if ((bool)obj.Result)
             {
                 RemoveSubmit();
@@ -154,26 +191,45 @@ namespace JSON.GTA.LogisticsUnit
 
         private void RemoveSubmit()
         {
-            MessageBoxHelper.Confirm(Confirms.RemoveSubmitted);
+            if (MessageBoxHelper.Confirm(Confirms.RemoveSubmitted))
+            {
+                _viewModel.Publish(_viewModel.Datas.Where(d => string.IsNullOrEmpty(d.TrackingNo)));
+                if (_viewModel.Datas.Count == 0)
+                {
+                    DialogResult = true;
+                }
+            }
         }
 
         
         private void RemoveSingle_Click(object sender, RoutedEventArgs e)
         {
-           
+            _viewModel.Publish(_viewModel.Datas.Where(d => d != RowOf(sender)));
         }
 
         private void ResetSingle_Click(object sender, RoutedEventArgs e)
         {
-
+            var row = RowOf(sender);
+            var order = _viewModel.Source.First(o => o.OrderNo == row.Order.OrderNo);
+            _viewModel.Publish(_viewModel.Datas.Select(d => d == row ? new WedoLogisticsOrderLDO(Order2ToOrderLDO.OrderToOrderLDO(order)) : d));
         }
 
         private void MappingWays_Click(object sender, RoutedEventArgs e)
         {
+            foreach (var row in _viewModel.Datas)
+            {
+                var channel = _channels.FirstOrDefault(c => c.Name == row.Order.ShippingWay);
+                if (channel != null)
+                {
+                    row.Order.ChannelCode = channel.Code;
+                }
+            }
+            _viewModel.Publish(_viewModel.Datas);
         }
 
         private void ResetAll_Click(object sender, RoutedEventArgs e)
         {
+            _viewModel.Load();
         }
 
         private void Eixt_Click(object sender, RoutedEventArgs e)
