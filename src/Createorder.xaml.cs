@@ -232,7 +232,7 @@ namespace JSON.GTA.LogisticsUnit
             _viewModel.Load();
         }
 
-        private void Eixt_Click(object sender, RoutedEventArgs e)
+        private void Exit_Click(object sender, RoutedEventArgs e)
         {
             Close();
         }
