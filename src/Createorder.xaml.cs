@@ -175,15 +175,15 @@ namespace JSON.GTA.LogisticsUnit
         }
 
         
-        private void DefaultCallback(ThreadProxyCallbackResult obj)
+        private void DefaultCallback(ThreadProxyCallbackResult result)
         {
             _viewModel.Publish(_viewModel.Datas);
-            if (obj.HasError)
+            if (result.HasError)
             {
-                MessageBoxHelper.ShowDialogMessage(obj.Error.Message, null);
+                MessageBoxHelper.ShowDialogMessage(result.Error.Message, null);
                 return;
             }
-            if ((bool)obj.Result)
+            if ((bool)result.Result)
             {
                 RemoveSubmit();
             }
