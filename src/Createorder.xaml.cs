@@ -53,8 +53,7 @@ namespace JSON.GTA.LogisticsUnit
                 var temp = new List<WedoLogisticsOrderLDO>();
                 foreach (var item in Source)
                 {
-                    var ldo = new WedoLogisticsOrderLDO(Order2ToOrderLDO.OrderToOrderLDO(item));
-                    temp.Add(ldo);
+                    temp.Add(new WedoLogisticsOrderLDO(Order2ToOrderLDO.OrderToOrderLDO(item)));
                 }
                 Publish(temp);
             }
